@@ -253,6 +253,7 @@ namespace CyvoBex
                         {
                             ImageSeen[j] = false;
                         }
+                        ImageSeen[ImageNumber] = true;  // but not the image we are now showing
 
                     }
 
