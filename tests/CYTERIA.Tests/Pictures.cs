@@ -28,6 +28,5 @@ namespace CyvoBex.Tests
             }
             return myPictures;
         }
-
     }
 }

@@ -37,8 +37,9 @@ namespace CyvoBex.Tests
         static string Shown(ScreenSaverForm form)
         {
             Bitmap b = (Bitmap)Img(form);
-            Assert.Equal(Name(b.GetPixel(2, 2)), Name(b.GetPixel(Screen.Width - 3, Screen.Height - 3)));
-            return Name(b.GetPixel(2, 2));
+            string topLeft = Name(b.GetPixel(2, 2));
+            Assert.Equal(topLeft, Name(b.GetPixel(Screen.Width - 3, Screen.Height - 3)));
+            return topLeft;
         }
 
         static string Name(Color c)
