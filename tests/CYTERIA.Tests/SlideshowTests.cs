@@ -15,7 +15,7 @@ namespace CyvoBex.Tests
     /// </summary>
     public class SlideshowTests
     {
-        static readonly Rectangle Screen = new Rectangle(0, 0, 320, 200);
+        static readonly Rectangle FormBounds = new Rectangle(0, 0, 320, 200);
 
         static ScreenSaverForm Open(string myPictures, string changeSlideSeconds, string randomiseImages)
         {
@@ -23,7 +23,7 @@ namespace CyvoBex.Tests
             RegistryInteraction ri = new RegistryInteraction();
             ri.setCYTERIAValue("ChangeSlideSeconds", changeSlideSeconds);
             ri.setCYTERIAValue("RandomiseImages", randomiseImages);
-            ScreenSaverForm form = new ScreenSaverForm(Screen);
+            ScreenSaverForm form = new ScreenSaverForm(FormBounds);
             form.Show();
             return form;
         }
@@ -38,7 +38,7 @@ namespace CyvoBex.Tests
         {
             Bitmap b = (Bitmap)Img(form);
             string topLeft = Name(b.GetPixel(2, 2));
-            Assert.Equal(topLeft, Name(b.GetPixel(Screen.Width - 3, Screen.Height - 3)));
+            Assert.Equal(topLeft, Name(b.GetPixel(FormBounds.Width - 3, FormBounds.Height - 3)));
             return topLeft;
         }
 
