@@ -80,24 +80,29 @@ namespace CyvoBex
         }
 
         public Object GetDesktopValue(string item,string def){
-            if (GetDesktopKey().GetValue(item) == null)
+            using (RegistryKey key = GetDesktopKey())
             {
-                return def;
-            }
-            else
-            {
-                return GetDesktopKey().GetValue(item);
+                if (key.GetValue(item) == null)
+                {
+                    return def;
+                }
+                else
+                {
+                    return key.GetValue(item);
+                }
             }
         }
 
         public void SetDesktopValue(string item, Object value, RegistryValueKind type = RegistryValueKind.String)
         {
-            GetDesktopKey().SetValue(item,value,type);
+            using (RegistryKey key = GetDesktopKey())
+                key.SetValue(item,value,type);
         }
 
         public bool checkDesktopValueExists(string item)
         {
-            return (GetDesktopKey().GetValue(item) != null);
+            using (RegistryKey key = GetDesktopKey())
+                return (key.GetValue(item) != null);
         }
     }
 }

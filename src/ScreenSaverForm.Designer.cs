@@ -235,7 +235,8 @@ namespace CyvoBex
                     // show a random image, without repeating the image we are now showing, and leaving
                     // a note of the image we have seen.
                     j = 0;
-                    ImageSeen[ImageNumber] = true;  // remember the image we have just seen
+                    if (cyteria.Image != null)
+                        ImageSeen[ImageNumber] = true;  // remember the image we have just seen
 
                     j = 0;
                     // if all of the images have been seen, then clear the array of seens.
@@ -278,10 +279,6 @@ namespace CyvoBex
         }
 		private void changeTimer_Tick(object sender, EventArgs e)
 		{
-            // get rid of the old image
-			if (img != null)
-				img.Dispose();  // so that the dammned system doesn't leak memory!
-
             // get the next image from the list
             string s = getNextImage(fa);
 
@@ -301,6 +298,9 @@ namespace CyvoBex
                     Image loaded = img;
                     img = resizeImage(loaded, s1); 
                     loaded.Dispose();
+                    // get rid of the old image, now that the new one is ready to show
+                    if (cyteria.Image != null)
+                        cyteria.Image.Dispose();  // so that the dammned system doesn't leak memory!
                     cyteria.Image = img;
                 }
                 catch (Exception)

@@ -76,6 +76,22 @@ namespace CyvoBex.Tests
         }
 
         [Fact]
+        public void FileOrder_KeepsShowingThePictureWhenTheNextCannotBeRead()
+        {
+            string myPictures = Pictures.Make(Color.Red);
+            File.WriteAllText(Path.Combine(myPictures, "ElleVel Screen Saver", "picture1.jpg"), "not a picture");
+            using (ScreenSaverForm form = Open(myPictures, "5", "0"))
+            {
+                MethodInfo tick = typeof(ScreenSaverForm).GetMethod("changeTimer_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
+                for (int i = 0; i < 3; i++)
+                {
+                    tick.Invoke(form, new object[] { null, EventArgs.Empty });
+                    Assert.Equal("Red", Shown(form));
+                }
+            }
+        }
+
+        [Fact]
         public void RandomOrder_NeverShowsThePictureNowShowingAgain()
         {
             using (ScreenSaverForm form = Open(Pictures.Make(Color.Red, Color.Blue), "5", "1"))
