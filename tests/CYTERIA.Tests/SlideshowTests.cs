@@ -33,6 +33,12 @@ namespace CyvoBex.Tests
             return (Image)typeof(ScreenSaverForm).GetField("img", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
 
+        /// <summary>The picture changes, as on the timer.</summary>
+        static void Tick(ScreenSaverForm form)
+        {
+            typeof(ScreenSaverForm).GetMethod("changeTimer_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+        }
+
         /// <summary>The colour shown, the same at the form's top left and bottom right.</summary>
         static string Shown(ScreenSaverForm form)
         {
@@ -82,10 +88,9 @@ namespace CyvoBex.Tests
             File.WriteAllText(Path.Combine(myPictures, "ElleVel Screen Saver", "picture1.jpg"), "not a picture");
             using (ScreenSaverForm form = Open(myPictures, "5", "0"))
             {
-                MethodInfo tick = typeof(ScreenSaverForm).GetMethod("changeTimer_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
                 for (int i = 0; i < 3; i++)
                 {
-                    tick.Invoke(form, new object[] { null, EventArgs.Empty });
+                    Tick(form);
                     Assert.Equal("Red", Shown(form));
                 }
             }
@@ -96,11 +101,10 @@ namespace CyvoBex.Tests
         {
             using (ScreenSaverForm form = Open(Pictures.Make(Color.Red, Color.Blue), "5", "1"))
             {
-                MethodInfo tick = typeof(ScreenSaverForm).GetMethod("changeTimer_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
                 for (int i = 0; i < 20; i++)
                 {
                     string before = Shown(form);
-                    tick.Invoke(form, new object[] { null, EventArgs.Empty });
+                    Tick(form);
                     Assert.NotEqual(before, Shown(form));
                 }
             }
