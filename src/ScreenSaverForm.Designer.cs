@@ -34,14 +34,14 @@ namespace CyvoBex
         {
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ScreenSaverForm));
-            this.moveTimer = new System.Windows.Forms.Timer(this.components);
+            this.changeTimer = new System.Windows.Forms.Timer(this.components);
             this.cyteria = new System.Windows.Forms.PictureBox();
             ((System.ComponentModel.ISupportInitialize)(this.cyteria)).BeginInit();
             this.SuspendLayout();
             // 
-            // moveTimer
+            // changeTimer
             // 
-            this.moveTimer.Interval = 60000;
+            this.changeTimer.Interval = 60000;
             // 
             // cyteria
             // 
@@ -95,7 +95,7 @@ namespace CyvoBex
         private static extern bool GetClientRect(IntPtr hWnd, out Rectangle lpRect);
         #endregion
 
-        private System.Windows.Forms.Timer moveTimer;
+        private System.Windows.Forms.Timer changeTimer;
         #endregion
 
         private System.Windows.Forms.PictureBox cyteria;
@@ -211,13 +211,13 @@ namespace CyvoBex
                 // the preview mode window open for very long because it only shows
                 // a preview of the screensaver
                 if (previewMode == true)
-                    moveTimer.Interval = 1000;
+                    changeTimer.Interval = 1000;
                 else
                 {
-                    moveTimer.Interval = (int.Parse(ri.getCYTERIAValue("ChangeSlideSeconds", "5").ToString())) * 1000;
+                    changeTimer.Interval = (int.Parse(ri.getCYTERIAValue("ChangeSlideSeconds", "5").ToString())) * 1000;
                 }
-                moveTimer.Tick += new EventHandler(changeTimer_Tick);
-                moveTimer.Start();
+                changeTimer.Tick += new EventHandler(changeTimer_Tick);
+                changeTimer.Start();
                 changeTimer_Tick(sender, e);  // load first picture!
             }
             else
