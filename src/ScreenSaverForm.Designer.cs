@@ -139,7 +139,7 @@ namespace CyvoBex
             SetWindowLong(
                 this.Handle,
                 // Change the style...
-                (int)(-16),
+                -16,
                 new IntPtr(GetWindowLong(this.Handle, -16) | 0x40000000)
             );
             
@@ -169,8 +169,8 @@ namespace CyvoBex
             float nPercentH;
 
             // Work out the ratios between the source and target sizes
-            nPercentW = ((float)size.Width / (float)sourceWidth);
-            nPercentH = ((float)size.Height / (float)sourceHeight);
+            nPercentW = (float)size.Width / sourceWidth;
+            nPercentH = (float)size.Height / sourceHeight;
             // take the largest
             nPercent = nPercentH > nPercentW ? nPercentH : nPercentW;
 
@@ -192,7 +192,7 @@ namespace CyvoBex
                 // draw the new image.
                 graph.DrawImage(imgToResize, wD, hD, newWidth, newHeight);
             }
-            return (Image)newImage;
+            return newImage;
         }
         #region Event handling
         private void ScreenSaverForm_Load(object sender, EventArgs e)
@@ -214,7 +214,7 @@ namespace CyvoBex
                     changeTimer.Interval = 1000;
                 else
                 {
-                    changeTimer.Interval = (int.Parse(ri.getCYTERIAValue("ChangeSlideSeconds", "5").ToString())) * 1000;
+                    changeTimer.Interval = int.Parse(ri.getCYTERIAValue("ChangeSlideSeconds", "5").ToString()) * 1000;
                 }
                 changeTimer.Tick += new EventHandler(changeTimer_Tick);
                 changeTimer.Start();
@@ -234,7 +234,6 @@ namespace CyvoBex
                 {
                     // show a random image, without repeating the image we are now showing, and leaving
                     // a note of the image we have seen.
-                    j = 0;
                     if (cyteria.Image != null)
                         ImageSeen[ImageNumber] = true;  // remember the image we have just seen
 
@@ -289,14 +288,8 @@ namespace CyvoBex
                 {
                     img = System.Drawing.Image.FromFile(s);
                     // resize iimage to the picture bix
-                    Rectangle r =  new Rectangle( 0, 0, 
-                        cyteria.Width,
-                        cyteria.Height);
-                    System.Drawing.Size s1 = new System.Drawing.Size();
-                    s1.Width = r.Width;
-                    s1.Height = r.Height;
                     Image loaded = img;
-                    img = resizeImage(loaded, s1); 
+                    img = resizeImage(loaded, cyteria.Size); 
                     loaded.Dispose();
                     // get rid of the old image, now that the new one is ready to show
                     if (cyteria.Image != null)
