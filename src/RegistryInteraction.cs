@@ -31,11 +31,11 @@ namespace CyvoBex
         /// after construction.
         /// </summary>
         public RegistryInteraction(){
-            SettingsKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\ElleVel\\Screen Saver Settings", true);
+            SettingsKey = Registry.CurrentUser.OpenSubKey(constants.regKeySettings, true);
             DesktopKey = Registry.CurrentUser.OpenSubKey("Control Panel\\Desktop", true);
             if (SettingsKey == null)
             {
-                SettingsKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\ElleVel\\Screen Saver Settings");
+                SettingsKey = Registry.CurrentUser.CreateSubKey(constants.regKeySettings);
             }
         }
 

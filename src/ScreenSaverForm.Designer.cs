@@ -214,7 +214,7 @@ namespace CyvoBex
                     changeTimer.Interval = 1000;
                 else
                 {
-                    changeTimer.Interval = int.Parse(ri.getCYTERIAValue("ChangeSlideSeconds", "5").ToString()) * 1000;
+                    changeTimer.Interval = int.Parse(ri.getCYTERIAValue("ChangeSlideSeconds", constants.PictureChangeSeconds.ToString()).ToString()) * 1000;
                 }
                 changeTimer.Tick += new EventHandler(changeTimer_Tick);
                 changeTimer.Start();
@@ -314,14 +314,14 @@ namespace CyvoBex
                 System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures));
 
             // ...the following location in a standard system
-            string s = di.FullName + "\\ElleVel Screen Saver";
+            string s = di.FullName + constants.PicFolder;
 
             if (System.IO.Directory.Exists(s) == false)
             {
                 System.Windows.Forms.MessageBox.Show(this,
                     "CYTERIA Screen Saver expected to find the folder:\n\n'" + s +
                     "'\n\nHowever, it couldn't find it; so it can't run.  Please re-install the CYTERIA Screen Saver",
-                    "CYTERIA Screen Saver",
+                    constants.AppName,
                     System.Windows.Forms.MessageBoxButtons.OK,
                     System.Windows.Forms.MessageBoxIcon.Warning);
                 return false;   // can't run
@@ -338,7 +338,7 @@ namespace CyvoBex
                 System.Windows.Forms.MessageBox.Show(this,
                     "CYTERIA Screen Saver expected to find some .jpg pictures in:\n\n'" + s +
                     "'\n\nHowever, it didn't find any; so it can't run.  Please re-install the CYTERIA Screen Saver",
-                    "CYTERIA Screen Saver",
+                    constants.AppName,
                     System.Windows.Forms.MessageBoxButtons.OK,
                     System.Windows.Forms.MessageBoxIcon.Warning);
                 return false;   // can't run
